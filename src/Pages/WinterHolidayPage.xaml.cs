@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using Android.Gms.Ads;
+using MusicalBells.Songs;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MusicalBells.Pages
+{
+    public partial class WinterHolidayPage : ContentPage
+    {
+	Dictionary<Scale, object> NoteResMap;
+	Player Player;
+
+        /// <summary>
+        /// Same layout and wiring as the rhymes menu, but without a launch guard.
+        /// </summary>
+        public WinterHolidayPage (Dictionary<Scale, object> noteResMap)
+        {
+            InitializeComponent ();
+	    NoteResMap = noteResMap;
+	    // This menu has its own Player, separate from the one on the rhymes menu.
+	    Player = new Player(NoteResMap);
+
+
+	    var tapTwinkle = new TapGestureRecognizer();
+	    tapTwinkle.Tapped += TwinkleTapped;
+	    TwinkleButton.GestureRecognizers.Add(tapTwinkle);
+
+	    var tapFreeForm = new TapGestureRecognizer();
+	    tapFreeForm.Tapped += FreeFormTapped;
+	    FreeFormButton.GestureRecognizers.Add(tapFreeForm);
+
+	    var tapWinterSong = new TapGestureRecognizer();
+	    tapWinterSong.Tapped += HickoryTapped;
+	    HickoryButton.GestureRecognizers.Add(tapWinterSong);
+
+	    var tapWinterCarol = new TapGestureRecognizer();
+	    tapWinterCarol.Tapped += MaryTapped;
+	    MaryButton.GestureRecognizers.Add(tapWinterCarol);
+
+	    var tapSonnenTal = new TapGestureRecognizer();
+	    tapSonnenTal.Tapped += WeaselTapped;
+	    WeaselButton.GestureRecognizers.Add(tapSonnenTal);
+
+	    var tapSchluftiTubidu = new TapGestureRecognizer();
+	    tapSchluftiTubidu.Tapped += LavenderTapped;
+	    LavenderButton.GestureRecognizers.Add(tapSchluftiTubidu);
+
+	    var tapSleepingBeauty = new TapGestureRecognizer();
+	    tapSleepingBeauty.Tapped += BillyTapped;
+	    BillyButton.GestureRecognizers.Add(tapSleepingBeauty);
+        }
+
+	/// <summary>
+	/// PushAsync is not awaited and there is no launch flag, so two fast taps can push two playing
+	/// pages onto the stack.
+	/// </summary>
+	protected void HickoryTapped(object sender, EventArgs args)
+	{
+		var mp = new MusicPage(SongFactory.Create(SongList.HickoryDickory), Player, false);
+		NavigationPage.SetHasNavigationBar(mp, false);
+		Navigation.PushAsync(mp);
+	}
+
+	protected void MaryTapped(object sender, EventArgs args)
+	{
+		var mp = new MusicPage(SongFactory.Create(SongList.MaryHadALittleLamb), Player, false);
+		NavigationPage.SetHasNavigationBar(mp, false);
+		Navigation.PushAsync(mp);
+	}
+
+	protected void WeaselTapped(object sender, EventArgs args)
+	{
+		var mp = new MusicPage(SongFactory.Create(SongList.PopGoesTheWeasel), Player, false);
+		NavigationPage.SetHasNavigationBar(mp, false);
+		Navigation.PushAsync(mp);
+	}
+
+	protected void LavenderTapped(object sender, EventArgs args)
+	{
+		var mp = new MusicPage(SongFactory.Create(SongList.LavenderBlue), Player, false);
+		NavigationPage.SetHasNavigationBar(mp, false);
+		Navigation.PushAsync(mp);
+	}
+
+	protected void BillyTapped(object sender, EventArgs args)
+	{
+		var mp = new MusicPage(SongFactory.Create(SongList.BillyBoy), Player, false);
+		NavigationPage.SetHasNavigationBar(mp, false);
+		Navigation.PushAsync(mp);
+	}
+
+	protected void TwinkleTapped(object sender, EventArgs args)
+	{
+		var mp = new MusicPage(SongFactory.Create(SongList.TwinkleTwinkle), Player, false);
+		NavigationPage.SetHasNavigationBar(mp, false);
+		Navigation.PushAsync(mp);
+	}
+
+	/// <summary>
+	/// A null song opens free play rather than a rhyme.
+	/// </summary>
+	protected void FreeFormTapped(object sender, EventArgs args)
+	{
+		var mp = new MusicPage(null, Player, false);
+		NavigationPage.SetHasNavigationBar(mp, false);
+		Navigation.PushAsync(mp);
+	}
+    }
+}
