@@ -62,6 +62,8 @@ namespace MusicalBells.Droid {
             // 1920 px at density 3.0 gives (1920 − 0.5) / 3 ≈ 639.83.
             App.ScreenWidth = ((double)x - 0.5) / density;
             App.ScreenHeight = ((double)y - 0.5) / density;
+            App.Settings = new DeviceStorage();
+            App.FirebaseAnalytics = Firebase.Analytics.FirebaseAnalytics.GetInstance(this);
 
             // If billing setup throws, startup continues without assigning App.InAppBilling.
             try {

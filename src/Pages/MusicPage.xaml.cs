@@ -418,7 +418,7 @@ namespace MusicalBells.Pages
         {
             try
             {
-                if (n != Scale.Invalid)
+                if (n != MusicalBells.Scale.Invalid)
                 {
                     int idx = (int)n;
                     BellViews.Views[idx].Opacity = 1.0f;
@@ -440,7 +440,7 @@ namespace MusicalBells.Pages
         {
             try
             {
-                if (n != Scale.Invalid)
+                if (n != MusicalBells.Scale.Invalid)
                 {
                     int idx = (int)n;
                     BellViews.Views[idx].Opacity = 0.5f;

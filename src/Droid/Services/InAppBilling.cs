@@ -188,7 +188,7 @@ namespace MusicalBells.Droid.Services
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception e) when (!(e is InAppBillingException))
                 {
                     throw new InAppBillingException(e.Message, e);
                 }
