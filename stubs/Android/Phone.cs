@@ -20,7 +20,7 @@ namespace StandIn
 {
 	public class Phone : SynchronizationContext
 	{
-		public static Phone Current { get; private set; }
+		public static new Phone Current { get; private set; }
 
 		// The phone's setting for where apps keep their files; tests point it elsewhere.
 		public static string DataDir { get; set; } = Environment.GetEnvironmentVariable("PHONE_DATA")
