@@ -258,15 +258,10 @@ namespace Android
 
 namespace Java.Lang
 {
-	public class RuntimeException : System.Exception
-	{
-		public RuntimeException(string message) : base(message) { }
-	}
+	public class RuntimeException : System.Exception { }
 
 	public class Class
 	{
-		public Type Type { get; }
-		Class(Type type) { Type = type; }
-		public static Class FromType(Type type) => new Class(type);
+		public static Class FromType(Type type) => new Class();
 	}
 }

@@ -102,7 +102,7 @@ namespace MusicalBells.Tests
             Assert.Contains("Bell0(active)", look);
             Assert.Single(look.Split("(active)").Skip(1));
             Assert.DoesNotContain("StopBtn", look);
-            int mark = s.Mark;
+            int mark = s.Mark();
             Thread.Sleep(700);
             Assert.DoesNotContain(s.Since(mark), l => l.StartsWith("sound:"));
         }
@@ -145,7 +145,7 @@ namespace MusicalBells.Tests
             s.WaitFor("ad: interstitial shown");
             s.WaitFor("analytics: DisappearMusicPage SongId=TwinkleTwinkle EngagedTimeS=");
             s.WaitFor("screen: FreeLaunchPage");
-            int mark = s.Mark;
+            int mark = s.Mark();
             s.Open("TwinkleButton", "TwinkleTwinkle");
             s.Tap("BackBtn");
             s.WaitFor("screen: FreeLaunchPage");

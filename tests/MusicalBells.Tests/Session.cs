@@ -50,8 +50,9 @@ namespace MusicalBells.Tests
             throw new Xunit.Sdk.XunitException($"no '{text}' in:\n" + string.Join("\n", Phone.Lines.Skip(next)));
         }
 
-        public string[] Since(int from) => Phone.Lines.Skip(from).ToArray();
-        public int Mark => next = Phone.Lines.Length;
+        // Skips every line printed so far and gives their count, for Since.
+        public int Mark() => next = Phone.Lines.Length;
+        public string[] Since(int mark) => Phone.Lines.Skip(mark).ToArray();
 
         public void Tap(string name) => Phone.Enter("tap " + name);
 
