@@ -11,9 +11,10 @@ namespace MusicalBells.Pages
     {
 	Dictionary<Scale, object> NoteResMap;
 	Player Player;
+	bool LaunchingPage;
 
         /// <summary>
-        /// Same layout and wiring as the rhymes menu, but without a launch guard.
+        /// Same layout, wiring and launch guard as the rhymes menu.
         /// </summary>
         public WinterHolidayPage (Dictionary<Scale, object> noteResMap)
         {
@@ -52,60 +53,91 @@ namespace MusicalBells.Pages
 	    BillyButton.GestureRecognizers.Add(tapSleepingBeauty);
         }
 
-	/// <summary>
-	/// PushAsync is not awaited and there is no launch flag, so two fast taps can push two playing
-	/// pages onto the stack.
-	/// </summary>
-	protected void HickoryTapped(object sender, EventArgs args)
+	protected async void HickoryTapped(object sender, EventArgs args)
 	{
-		var mp = new MusicPage(SongFactory.Create(SongList.HickoryDickory), Player, false);
-		NavigationPage.SetHasNavigationBar(mp, false);
-		Navigation.PushAsync(mp);
+		if(LaunchingPage == false)
+		{
+			LaunchingPage = true;
+			var mp = new MusicPage(SongFactory.Create(SongList.HickoryDickory), Player, false);
+			NavigationPage.SetHasNavigationBar(mp, false);
+			await Navigation.PushAsync(mp);
+			LaunchingPage = false;
+		}
 	}
 
-	protected void MaryTapped(object sender, EventArgs args)
+	protected async void MaryTapped(object sender, EventArgs args)
 	{
-		var mp = new MusicPage(SongFactory.Create(SongList.MaryHadALittleLamb), Player, false);
-		NavigationPage.SetHasNavigationBar(mp, false);
-		Navigation.PushAsync(mp);
+		if(LaunchingPage == false)
+		{
+			LaunchingPage = true;
+			var mp = new MusicPage(SongFactory.Create(SongList.MaryHadALittleLamb), Player, false);
+			NavigationPage.SetHasNavigationBar(mp, false);
+			await Navigation.PushAsync(mp);
+			LaunchingPage = false;
+		}
 	}
 
-	protected void WeaselTapped(object sender, EventArgs args)
+	protected async void WeaselTapped(object sender, EventArgs args)
 	{
-		var mp = new MusicPage(SongFactory.Create(SongList.PopGoesTheWeasel), Player, false);
-		NavigationPage.SetHasNavigationBar(mp, false);
-		Navigation.PushAsync(mp);
+		if(LaunchingPage == false)
+		{
+			LaunchingPage = true;
+			var mp = new MusicPage(SongFactory.Create(SongList.PopGoesTheWeasel), Player, false);
+			NavigationPage.SetHasNavigationBar(mp, false);
+			await Navigation.PushAsync(mp);
+			LaunchingPage = false;
+		}
 	}
 
-	protected void LavenderTapped(object sender, EventArgs args)
+	protected async void LavenderTapped(object sender, EventArgs args)
 	{
-		var mp = new MusicPage(SongFactory.Create(SongList.LavenderBlue), Player, false);
-		NavigationPage.SetHasNavigationBar(mp, false);
-		Navigation.PushAsync(mp);
+		if(LaunchingPage == false)
+		{
+			LaunchingPage = true;
+			var mp = new MusicPage(SongFactory.Create(SongList.LavenderBlue), Player, false);
+			NavigationPage.SetHasNavigationBar(mp, false);
+			await Navigation.PushAsync(mp);
+			LaunchingPage = false;
+		}
 	}
 
-	protected void BillyTapped(object sender, EventArgs args)
+	protected async void BillyTapped(object sender, EventArgs args)
 	{
-		var mp = new MusicPage(SongFactory.Create(SongList.BillyBoy), Player, false);
-		NavigationPage.SetHasNavigationBar(mp, false);
-		Navigation.PushAsync(mp);
+		if(LaunchingPage == false)
+		{
+			LaunchingPage = true;
+			var mp = new MusicPage(SongFactory.Create(SongList.BillyBoy), Player, false);
+			NavigationPage.SetHasNavigationBar(mp, false);
+			await Navigation.PushAsync(mp);
+			LaunchingPage = false;
+		}
 	}
 
-	protected void TwinkleTapped(object sender, EventArgs args)
+	protected async void TwinkleTapped(object sender, EventArgs args)
 	{
-		var mp = new MusicPage(SongFactory.Create(SongList.TwinkleTwinkle), Player, false);
-		NavigationPage.SetHasNavigationBar(mp, false);
-		Navigation.PushAsync(mp);
+		if(LaunchingPage == false)
+		{
+			LaunchingPage = true;
+			var mp = new MusicPage(SongFactory.Create(SongList.TwinkleTwinkle), Player, false);
+			NavigationPage.SetHasNavigationBar(mp, false);
+			await Navigation.PushAsync(mp);
+			LaunchingPage = false;
+		}
 	}
 
 	/// <summary>
 	/// A null song opens free play rather than a rhyme.
 	/// </summary>
-	protected void FreeFormTapped(object sender, EventArgs args)
+	protected async void FreeFormTapped(object sender, EventArgs args)
 	{
-		var mp = new MusicPage(null, Player, false);
-		NavigationPage.SetHasNavigationBar(mp, false);
-		Navigation.PushAsync(mp);
+		if(LaunchingPage == false)
+		{
+			LaunchingPage = true;
+			var mp = new MusicPage(null, Player, false);
+			NavigationPage.SetHasNavigationBar(mp, false);
+			await Navigation.PushAsync(mp);
+			LaunchingPage = false;
+		}
 	}
     }
 }

@@ -20,7 +20,7 @@ namespace MusicalBells.Views
 
         public VerticalSongSelectorLayout()
         {
-            Orientation = ScrollOrientation.Horizontal;
+            Orientation = ScrollOrientation.Vertical;
             _stack = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,

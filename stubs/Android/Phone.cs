@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Views;
 using Xamarin.Forms;
@@ -137,7 +138,14 @@ namespace StandIn
 			if (mainPage is INavigationPageController navigation)
 			{
 				var stack = mainPage.Navigation.NavigationStack;
-				navigation.PushRequested += (sender, e) => Navigate(stack[stack.Count - 2], e.Page);
+				navigation.PushRequested += (sender, e) =>
+				{
+					Navigate(stack[stack.Count - 2], e.Page);
+					// As on Android, a push ends with its transition, on a later turn.
+					var ended = new TaskCompletionSource<bool>();
+					Post(() => ended.SetResult(true));
+					e.Task = ended.Task;
+				};
 				navigation.PopRequested += (sender, e) => Navigate(e.Page, stack[stack.Count - 2]);
 			}
 			Navigate(null, mainPage);

@@ -237,7 +237,11 @@ namespace MusicalBells.Tests
             s.WaitFor("screen: " + menu.Name);
             foreach (var (button, songId) in Buttons)
             {
-                s.Open(button, songId);
+                // Two taps in one turn, before the push ends, open one page.
+                var view = page.FindByName<View>(button);
+                var tap = (TapGestureRecognizer)view.GestureRecognizers[0];
+                s.Phone.Post(() => { tap.SendTapped(view); tap.SendTapped(view); });
+                s.WaitFor("analytics: AppearingMusicPage SongId=" + songId);
                 s.Tap("BackBtn");
                 s.WaitFor("screen: " + menu.Name);
             }
@@ -259,10 +263,15 @@ namespace MusicalBells.Tests
             Assert.Equal(Enum.GetValues<SongList>().Where(id => id != SongList.Invalid), songs.Select(song => song.SongId));
             Assert.All(songs.SelectMany(song => song.Notes), note => Assert.InRange((int)note.Value, 0, 5));
             var selector = new VerticalSongSelectorLayout { ItemTemplate = new DataTemplate(typeof(Label)) };
-            selector.ItemsSource = songs;
-            Assert.Equal(songs, selector.Children.Select(view => view.BindingContext));
             selector.ItemsSource = songs.Take(2).ToList();
             Assert.Equal(2, selector.Children.Count);
+            selector.ItemsSource = songs;
+            Assert.Equal(songs, selector.Children.Select(view => view.BindingContext));
+            // On a short screen the songs below it can be scrolled to; each view is 100 tall here.
+            s.Phone.Post(() => Application.Current.MainPage.Navigation.PushAsync(new ContentPage { Content = selector }));
+            s.WaitFor("screen: ContentPage");
+            s.Phone.Post(() => selector.Layout(new Rectangle(0, 0, 300, 200)));
+            Assert.True(SpinWait.SpinUntil(() => selector.ContentSize.Height == 100 * songs.Count, 5000), selector.ContentSize.ToString());
         }
     }
 }
