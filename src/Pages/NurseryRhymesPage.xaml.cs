@@ -30,8 +30,7 @@ namespace MusicalBells.Pages
 	    NoteResMap = noteResMap;
 	    Player = new Player(NoteResMap);
 
-	    // Each picture button gets its own recognizer; the local names do not match the buttons,
-	    // the handler wired on the next line is what counts.
+	    // Each picture button gets its own recognizer.
 	    var tapTwinkle = new TapGestureRecognizer();
 	    tapTwinkle.Tapped += TwinkleTapped;
 	    TwinkleButton.GestureRecognizers.Add(tapTwinkle);
@@ -40,25 +39,25 @@ namespace MusicalBells.Pages
 	    tapFreeForm.Tapped += FreeFormTapped;
 	    FreeFormButton.GestureRecognizers.Add(tapFreeForm);
 
-	    var tapWinterSong = new TapGestureRecognizer();
-	    tapWinterSong.Tapped += HickoryTapped;
-	    HickoryButton.GestureRecognizers.Add(tapWinterSong);
+	    var tapHickory = new TapGestureRecognizer();
+	    tapHickory.Tapped += HickoryTapped;
+	    HickoryButton.GestureRecognizers.Add(tapHickory);
 
-	    var tapWinterCarol = new TapGestureRecognizer();
-	    tapWinterCarol.Tapped += MaryTapped;
-	    MaryButton.GestureRecognizers.Add(tapWinterCarol);
+	    var tapMary = new TapGestureRecognizer();
+	    tapMary.Tapped += MaryTapped;
+	    MaryButton.GestureRecognizers.Add(tapMary);
 
-	    var tapSonnenTal = new TapGestureRecognizer();
-	    tapSonnenTal.Tapped += WeaselTapped;
-	    WeaselButton.GestureRecognizers.Add(tapSonnenTal);
+	    var tapWeasel = new TapGestureRecognizer();
+	    tapWeasel.Tapped += WeaselTapped;
+	    WeaselButton.GestureRecognizers.Add(tapWeasel);
 
-	    var tapSchluftiTubidu = new TapGestureRecognizer();
-	    tapSchluftiTubidu.Tapped += LavenderTapped;
-	    LavenderButton.GestureRecognizers.Add(tapSchluftiTubidu);
+	    var tapLavender = new TapGestureRecognizer();
+	    tapLavender.Tapped += LavenderTapped;
+	    LavenderButton.GestureRecognizers.Add(tapLavender);
 
-	    var tapSleepingBeauty = new TapGestureRecognizer();
-	    tapSleepingBeauty.Tapped += BillyTapped;
-	    BillyButton.GestureRecognizers.Add(tapSleepingBeauty);
+	    var tapBilly = new TapGestureRecognizer();
+	    tapBilly.Tapped += BillyTapped;
+	    BillyButton.GestureRecognizers.Add(tapBilly);
         }
 
 	protected async void HickoryTapped(object sender, EventArgs args)
