@@ -60,8 +60,8 @@ namespace MusicalBells.Droid {
 
             // Converts pixels to density-independent units for the shared layout. For example,
             // 1920 px at density 3.0 gives (1920 − 0.5) / 3 ≈ 639.83.
-            App.ScreenWidth = ((double)x - 0.5) / density;
-            App.ScreenHeight = ((double)y - 0.5) / density;
+            App.ScreenWidth = (x - 0.5) / density;
+            App.ScreenHeight = (y - 0.5) / density;
             App.Settings = new DeviceStorage();
             App.FirebaseAnalytics = Firebase.Analytics.FirebaseAnalytics.GetInstance(this);
 

@@ -400,12 +400,7 @@ namespace MusicalBells.Pages
             ThreadHelper.RunOnUiThread(() => {
                 for (int i = 0; i < 6; ++i)
                 {
-                    var n = new Note
-                    {
-                        Duration = Duration.Quarter,
-                        Value = (Scale)i
-                    };
-                    ActivateBell(n.Value);
+                    ActivateBell((Scale)i);
                 }
             });
         }
@@ -465,7 +460,7 @@ namespace MusicalBells.Pages
                 {
                     bell.Opacity = .5f;
                     bell.Active = false;
-                    tasks.Add(bell.TranslateTo(0, bell.Height / 2, (uint)250));
+                    tasks.Add(bell.TranslateTo(0, bell.Height / 2, 250));
                 }
             }
             catch (System.InvalidOperationException) { }

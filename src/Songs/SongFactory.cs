@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 namespace MusicalBells.Songs
 {
 	public class SongFactory
@@ -11,7 +10,7 @@ namespace MusicalBells.Songs
 
 			// Songs come out in the numeric order of the SongList members, so reordering the enum
 			// reorders the catalogue.
-			foreach (SongList songValue in Enum.GetValues(typeof(SongList)).Cast<SongList>())
+			foreach (SongList songValue in Enum.GetValues(typeof(SongList)))
 			{
 				// Invalid is the one member with no song, and Create would throw on it.
 				if (songValue == SongList.Invalid)

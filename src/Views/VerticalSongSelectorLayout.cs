@@ -50,7 +50,6 @@ namespace MusicalBells.Views
 
         void ItemsSourceChanging ()
         {
-            var source = ItemsSource;
         }
 
         void ItemsSourceChanged ()
