@@ -91,7 +91,7 @@ namespace MusicalBells.Views
                     propertyName: "Scale", 
                     returnType: typeof(double), 
                     declaringType: typeof(BellImage), 
-                    defaultValue: default(double) + 1f, 
+                    defaultValue: 1.0, 
                     defaultBindingMode: BindingMode.OneWay, 
                     propertyChanged: (bindable, oldValue, newValue) => {
                     var control = bindable as BellImage;

@@ -44,15 +44,14 @@ namespace MusicalBells.Views
 		}
 
         /// <summary>
-        /// The default is 1, since default(double) is 0 and 1 is added. Both images therefore start
-        /// unscaled.
+        /// The default is 1, so both images start unscaled.
         /// </summary>
         public static readonly BindableProperty ScaleProperty =
 			BindableProperty.Create (
 				propertyName: "Scale", 
 				returnType: typeof(double), 
 				declaringType: typeof(UnlockableImage), 
-				defaultValue: default(double) + 1f, 
+				defaultValue: 1.0, 
 				defaultBindingMode: BindingMode.OneWay, 
 				propertyChanged: (bindable, oldValue, newValue) => {
                     var control = bindable as UnlockableImage;
